@@ -121,7 +121,7 @@ internal class BackpackPanelState : State<BackpackPanel>
         // Viewport is 356 + 4 gutter + 8 bar = 368 wide, 416 tall. Container insets the Scrollbar
         // 8px and paints the bg/border/shadow.
         return new Container(
-            decoration: new BoxStyle
+            style: new BoxStyle
             {
                 Color = theme.ColorScheme.SurfaceLow,
                 BorderThickness = 1,

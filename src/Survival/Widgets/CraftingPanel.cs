@@ -81,8 +81,8 @@ internal class CraftingPanel : StatelessWidget
         // The inner column centres its children, so the result slot sits under the middle of the
         // grid, which is 3×56 + 2×4 = 176 pixels wide.
         return new Container(
-            Style: borderStyle,
-            Child: new Column(12,
+            style: borderStyle,
+            child: new Column(12,
                 MainAxisAlignment.Start,
                 CrossAxisAlignment.Start,
                 MainAxisSize.Min,

@@ -101,7 +101,7 @@ internal class SurvivalInventoryRootState : State<SurvivalInventoryRoot>
         // 0.14, 0.12, 1).
         return new Theme(themeData,
             new Container(
-            Style: new BoxStyle
+            style: new BoxStyle
             {
                 // Panel background — a faint vertical gradient that slightly
                 // lightens the background colour towards the far end.
@@ -110,7 +110,7 @@ internal class SurvivalInventoryRootState : State<SurvivalInventoryRoot>
                     new GradientStop(bgHl + new Vector4(0.05f, 0.04f, 0.02f, 0f), 1f),
                 ]),
             },
-            Child: new GestureDetector(
+            child: new GestureDetector(
                 child: new WindowFrame(Lang.Get("Inventory and Crafting"),
                     new Padding(EdgeInsets.All(8),
                         new Row(16,
