@@ -69,7 +69,8 @@ void Run(string command, string rest)
         case "stock": Console.WriteLine(client.StockDialog.TryOpen() ? "  stock dialog opened" : "  stock dialog refused to open"); break;
         case "wait": client.Wait(Number(Args(1)[0])); break;
         case "show":
-            foreach (var shown in client.Show()) Console.WriteLine("  " + shown);
+            var windows = client.Show();
+            foreach (var shown in windows.DefaultIfEmpty("no open window")) Console.WriteLine("  " + shown);
             break;
         case "unload": client.UnloadMod(); break;
         default: throw new FormatException($"unknown command '{command}'");

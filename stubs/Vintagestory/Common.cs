@@ -6,7 +6,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Threading.Tasks;
+using System.Threading;
 using Vintagestory.API.Client;
 using Vintagestory.Client.NoObf;
 
@@ -31,9 +31,10 @@ public interface IWorldAccessor
     ClientPlayer Player { get; }
 }
 
+/// <summary>The game's own worker threads, apart from the .NET thread pool.</summary>
 public static class TyronThreadPool
 {
-    public static void QueueTask(Action action, string code) => Task.Run(action);
+    public static void QueueTask(Action action, string code) => new Thread(() => action()) { IsBackground = true, Name = code }.Start();
 }
 
 /// <summary>A stack of one item, named as the player sees it; the description adds to the game's

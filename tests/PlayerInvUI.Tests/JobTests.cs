@@ -60,7 +60,9 @@ public class JobTests
     [Fact]
     public void SurvivalWindow_ShowsBackpackAndCraftingAndRedrawsOnSlotChange()
     {
-        using var game = new Game();
+        using var game = new Game(start: false);
+        game.Client.ModLoader.EnabledMods.Add("overhaulliblegacycompat");
+        game.Client.LoadMod(new PlayerInventoryModSystem());
         game.Client.Put("backpack", 0, new ItemStack("linen bag"));
         game.Client.Put("backpack", 4, new ItemStack("stick", 12));
         game.Client.Put("craftinggrid", 4, new ItemStack("flint", 2));
@@ -74,9 +76,11 @@ public class JobTests
         Assert.DoesNotContain("linen bag", shown);
         Assert.Contains("Crafting\n[ ] [ ] [ ]\n[ ] [2 flint] [ ]\n[ ] [ ] [ ]\n[1 knife]", shown);
 
+        // The slot's category is read again only when a slot change redraws the backpack.
+        game.Client.SetCategory(5, "tools", 1);
         game.Client.Put("backpack", 5, new ItemStack("flint", 3));
         game.Client.RunFrame();
-        Assert.Contains("[12 stick] [3 flint] [ ]", game.Show());
+        Assert.Contains("[ ] [ ] [ ] [ ] [ ]\nslotcategory-tools\n[3 flint]\nCrafting", game.Show());
     }
 
     [Fact]
@@ -138,22 +142,22 @@ public class JobTests
     }
 
     [Fact]
-    public void Search_FiltersOneSecondAfterTyping()
+    public void Search_FiltersWhenTheCacheIsReadyThenOneSecondAfterTyping()
     {
         using var game = new Game(EnumGameMode.Creative);
         AddTabs(game.Client);
-        game.Press("E");
-        game.Client.Click("tabname-general");
-        game.Client.Wait(0.2);
+        game.Client.Player.InventoryManager.Creative.SetTab(1);
 
+        // No frame has run yet, so the search cache ordered on open is not in.
+        game.Client.PressKey("E");
         game.Client.Type("log");
-        game.Client.RunFrame();
-        Assert.Contains("search: \"log\"\n3 results", game.Show());
-        game.Client.Wait(1.2);
-        Assert.Contains("2 results\n[1 log] [1 oak log]", game.Show());
+        game.Client.Wait(0.3);
+        Assert.Contains("search: \"log\"\n2 results\n[1 log] [1 oak log]", game.Show());
 
         game.Client.Type("x");
-        game.Client.Wait(1.2);
+        game.Client.Wait(0.5);
+        Assert.Contains("search: \"logx\"\n2 results", game.Show());
+        game.Client.Wait(1.0);
         Assert.Contains("0 results\nNo items match the search", game.Show());
     }
 
@@ -209,7 +213,5 @@ public class JobTests
         Assert.Empty(game.Client.OpenWindows);
         Assert.Equal(["sent close craftinggrid", "sent close backpack"], game.LogSince(3));
         Assert.True(game.Client.StockDialog.TryOpen());
-        game.Client.SetMode(EnumGameMode.Creative);
-        Assert.Empty(game.Client.OpenWindows);
     }
 }

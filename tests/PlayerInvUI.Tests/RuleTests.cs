@@ -45,11 +45,11 @@ public class RuleTests
         var client = new ClientMain();
         var tab = client.AddTab("general", [new ItemStack("log"), new ItemStack("stone"), new ItemStack("oak log"), new ItemStack("flint")]);
         var accessor = BuiltAccessor(client);
-        Assert.Equal([0, 1, 2, 3], accessor.Filter("  "));
 
         tab.SearchCacheNames!.Remove(2);
         accessor.CurrentTabIndex = tab.Index;
         Assert.Equal(["oak log", "log"], Names(client, accessor.Filter("log")));
+        Assert.Equal([0, 1, 2, 3], accessor.Filter("  "));
 
         tab.SearchCacheNames = null;
         accessor.CurrentTabIndex = tab.Index;
