@@ -13,6 +13,10 @@ using System.Linq;
 using System.Threading;
 using CombatOverhaul.Armor;
 using Gui;
+using Gui.Widgets.Basic;
+using Gui.Widgets.Events;
+using Gui.Widgets.Gestures;
+using Gui.Widgets.Input;
 using Newtonsoft.Json;
 using Vintagestory.API.Client;
 using Vintagestory.API.Common;
@@ -244,19 +248,20 @@ public class ClientMain : ICoreClientAPI, IWorldAccessor
 
     public bool PressKey(string keys) => Input.Press(KeyCombination.Parse(keys));
 
+    private IEnumerable<T> MountedInOpenWindows<T>() => OpenWindows.SelectMany(w => w.MountedWidgets()).OfType<T>();
+
     /// <summary>Clicks the first button in an open window whose label is the given text.</summary>
     public bool Click(string label)
     {
-        var button = OpenWindows.SelectMany(w => w.MountedWidgets()).OfType<global::Gui.Widgets.Gestures.Button>()
-            .FirstOrDefault(b => (b.Child as global::Gui.Widgets.Basic.Text)?.Data == label);
-        button?.OnClicked(new global::Gui.Widgets.Events.PointerEvent());
+        var button = MountedInOpenWindows<Button>().FirstOrDefault(b => (b.Child as Text)?.Data == label);
+        button?.OnClicked(new PointerEvent());
         return button != null;
     }
 
     /// <summary>Clicks the close control of the first open window.</summary>
     public bool CloseWindow()
     {
-        var frame = OpenWindows.SelectMany(w => w.MountedWidgets()).OfType<global::Gui.Widgets.Basic.WindowFrame>().FirstOrDefault();
+        var frame = MountedInOpenWindows<WindowFrame>().FirstOrDefault();
         frame?.OnClose?.Invoke();
         return frame != null;
     }
@@ -264,7 +269,7 @@ public class ClientMain : ICoreClientAPI, IWorldAccessor
     /// <summary>Types the text into the first open window's text field, one keystroke a character.</summary>
     public bool Type(string text)
     {
-        var field = OpenWindows.SelectMany(w => w.MountedWidgets()).OfType<global::Gui.Widgets.Input.TextField>().FirstOrDefault();
+        var field = MountedInOpenWindows<TextField>().FirstOrDefault();
         if (field == null) return false;
         foreach (var c in text)
         {
