@@ -20,6 +20,10 @@ using Vintagestory.API.Config;
 
 namespace PlayerInvUI.Creative.Widgets;
 
+/// <summary>
+/// Compact search input + result count for the creative window. Replaces vanilla's
+/// chat-command-based “type in chat” search workflow with an in-window field.
+/// </summary>
 internal class CreativeSearchBar : StatefulWidget
 {
 	public CreativeSearchBar(
