@@ -91,7 +91,7 @@ internal class CreativeInventoryRootState : State<CreativeInventoryRoot>
 		};
 
 		if (Widget.Accessor != null)
-			Widget.Accessor.OnSearchCacheReady = _onSearchCacheReady;
+			Widget.Accessor.OnSearchCacheReady = OnSearchCacheReady;
 
 		_debouncer.Debounced += (object? sender, DebouncedEventArgs args) =>
 			Widget.Capi.Event.EnqueueMainThreadTask(RecomputeFilter, "gui.creative.search");
@@ -100,7 +100,7 @@ internal class CreativeInventoryRootState : State<CreativeInventoryRoot>
 		RecomputeFilter();
 	}
 
-	private void _onSearchCacheReady()
+	private void OnSearchCacheReady()
 	{
 		RecomputeFilter();
 		SetState(() => { });

@@ -63,14 +63,14 @@ internal class BackpackPanelState : State<BackpackPanel>
         base.InitState();
         _scroll = new ScrollController();
         // Paired with RemoveListener in Dispose.
-        Widget.Controller.AddListener(_HandleSlotChange);
+        Widget.Controller.AddListener(HandleSlotChange);
     }
 
     /// <summary>
     /// An empty SetState only marks the state dirty, so Build runs again and regroups the slots
     /// against their current contents.
     /// </summary>
-    private void _HandleSlotChange() => this.SetState(() => { });
+    private void HandleSlotChange() => this.SetState(() => { });
 
     public override Widget Build(BuildContext context)
     {
@@ -212,7 +212,7 @@ internal class BackpackPanelState : State<BackpackPanel>
     {
         // Releases the listener added in InitState before disposing the scroll controller that the
         // Scrollbar used.
-        Widget.Controller.RemoveListener(_HandleSlotChange);
+        Widget.Controller.RemoveListener(HandleSlotChange);
         _scroll.Dispose();
         base.Dispose();
     }
