@@ -11,6 +11,7 @@ using PlayerInvUI.Inventory;
 using System;
 using System.Collections.Generic;
 using Dorssel.Utilities;
+using Gui.Core.Layout;
 using Gui.Rendering;
 using Gui.Rendering.Text;
 using Gui.Widgets.Basic;
@@ -23,7 +24,6 @@ using Gui.Widgets.Painting;
 using Vintagestory.API.Client;
 using Vintagestory.API.Config;
 using Vintagestory.API.Common;
-using CoreMainAxisSize = Gui.Core.Layout.MainAxisSize;
 
 namespace PlayerInvUI.Creative.Widgets;
 
@@ -156,8 +156,8 @@ internal class CreativeInventoryRootState : State<CreativeInventoryRoot>
 				child: new WindowFrame(
 					title: Lang.Get("Creative Inventory"),
 					content: new SizedBox(
-						1085,
-						685,
+						CreativeInventoryDialog.WindowWidth,
+						CreativeInventoryDialog.WindowHeight,
 						new Padding(EdgeInsets.All(6f), content)),
 					onClose: Widget.OnClose),
 				onPanEnd: _ => _controller!.EndDrag()));
@@ -175,7 +175,7 @@ internal class CreativeInventoryRootState : State<CreativeInventoryRoot>
 				new CreativeTabsPanel(tabs, accessor.CurrentTabIndex, OnTabSelected),
 				new Expanded(child: new Column(
 					spacing: 10f,
-					mainAxisSize: CoreMainAxisSize.Max,
+					mainAxisSize: MainAxisSize.Max,
 					children: new List<Widget?>
 					{
 						new CreativeSearchBar(_searchFocus!, _searchText, OnSearchChanged, _filteredIndices.Count),
