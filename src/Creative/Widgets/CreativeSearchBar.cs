@@ -11,6 +11,7 @@
 using System;
 using Gui.Core.Layout;
 using Gui.Rendering;
+using Gui.Rendering.Text;
 using Gui.Widgets.Basic;
 using Gui.Widgets.Framework;
 using Gui.Widgets.Input;
@@ -94,7 +95,7 @@ internal class CreativeSearchBarState : State<CreativeSearchBar>
                         onChanged: Widget.OnChanged)),
                     new Text(
                         Lang.Get("creative-searchresults", Widget.ResultCount),
-                        new Gui.Rendering.Text.TextStyle
+                        new TextStyle
                         {
                             FontSize = 12f,
                             Color = theme.ColorScheme.OnBackground,

@@ -8,6 +8,7 @@
  */
 using Gui.Core.Layout;
 using Gui.Rendering;
+using Gui.Rendering.Text;
 using Gui.Widgets.Basic;
 using Gui.Widgets.Framework;
 using Gui.Widgets.Gestures;
@@ -134,7 +135,7 @@ internal class CreativeTabsPanelState : State<CreativeTabsPanel>
                             mainAxisSize: MainAxisSize.Min,
                             children: children)),
                     controller: _scroll),
-                Gui.Widgets.Scroll.ScrollbarPosition.Right,
+                ScrollbarPosition.Right,
                 6f));
     }
 
@@ -149,7 +150,7 @@ internal class CreativeTabsPanelState : State<CreativeTabsPanel>
             EdgeInsets.Only(top: 4, bottom: 2),
             new Text(
                 label,
-                new Gui.Rendering.Text.TextStyle
+                new TextStyle
                 {
                     FontSize = 11f,
                     Color = theme.ColorScheme.OnSurface.WithAlpha(0.5f),
@@ -179,7 +180,7 @@ internal class CreativeTabsPanelState : State<CreativeTabsPanel>
         // channel and leave alpha unchanged, so a 0.2 grey surface becomes 0.26 on hover and 0.3
         // on press.
         return new Button(
-            child: new Text(tab.Name, new Gui.Rendering.Text.TextStyle
+            child: new Text(tab.Name, new TextStyle
             {
                 FontSize = 13f,
                 Color = labelColor,
