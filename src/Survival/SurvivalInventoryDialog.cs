@@ -46,7 +46,7 @@ public class SurvivalInventoryDialog : GuiBase
         // Looked up on each Build and kept in fields, because OnGuiOpened and OnGuiClosed send
         // packets for these same instances.
         _backpack = capi.World.Player.InventoryManager.GetOwnInventory(GlobalConstants.backpackInvClassName);
-        _crafting = capi.World.Player.InventoryManager.GetOwnInventory("craftinggrid");
+        _crafting = capi.World.Player.InventoryManager.GetOwnInventory(GlobalConstants.craftingInvClassName);
 
         // The root gets a callback so that its own controls can close this window.
         return new SurvivalInventoryRoot(capi, _backpack, _crafting, () => TryClose());
