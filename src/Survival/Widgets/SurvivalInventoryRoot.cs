@@ -78,8 +78,6 @@ internal class SurvivalInventoryRootState : State<SurvivalInventoryRoot>
         var theme = Theme.Of(context);
         var cs = theme.ColorScheme;
 
-        Vector4 bgHl = cs.Background;
-
         // ── Themed item-slot style: surface fill, outline border,
         //    primary border and state colour on hover.
         ItemSlotStyle slotStyle = new ItemSlotStyle
@@ -106,8 +104,8 @@ internal class SurvivalInventoryRootState : State<SurvivalInventoryRoot>
                 // Panel background — a faint vertical gradient that slightly
                 // lightens the background colour towards the far end.
                 Gradient = new LinearGradient(90f, [
-                    new GradientStop(bgHl, 0f),
-                    new GradientStop(bgHl + new Vector4(0.05f, 0.04f, 0.02f, 0f), 1f),
+                    new GradientStop(cs.Background, 0f),
+                    new GradientStop(cs.Background + new Vector4(0.05f, 0.04f, 0.02f, 0f), 1f),
                 ]),
             },
             child: new GestureDetector(
