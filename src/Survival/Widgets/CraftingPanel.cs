@@ -15,6 +15,7 @@ using Gui.Widgets.Inventory;
 using Gui.Widgets.Layout;
 using Gui.Widgets.Painting;
 using OpenTK.Mathematics;
+using PlayerInvUI.Inventory;
 using Vintagestory.API.Common;
 using Vintagestory.API.Config;
 
@@ -51,7 +52,7 @@ internal class CraftingPanel : StatelessWidget
         var inputs = ReadInputs(Crafting);
         // The property pattern fails on a null inventory as well as on a short one, so a Count of
         // exactly 9 gives a null result slot rather than an out-of-range read.
-        ItemSlot? result = Crafting is { Count: > 9 } ? Crafting[9] : null;
+        ItemSlot? result = Crafting is { Count: > InventoryIds.CraftingOutputSlot } ? Crafting[InventoryIds.CraftingOutputSlot] : null;
 
         var theme = Theme.Of(context);
         var cs = theme.ColorScheme;
@@ -110,8 +111,8 @@ internal class CraftingPanel : StatelessWidget
     {
         // Always yields exactly nine entries so the grid keeps its 3×3 shape. For example, an
         // inventory with Count 4 gives slots 0 to 3 followed by five nulls.
-        var list = new List<ItemSlot?>(9);
-        for (int i = 0; i < 9; i++)
+        var list = new List<ItemSlot?>(InventoryIds.CraftingInputSlots);
+        for (int i = 0; i < InventoryIds.CraftingInputSlots; i++)
             list.Add(inv is not null && i < inv.Count ? inv[i] : null);
         return list;
     }
