@@ -158,16 +158,16 @@ namespace Gui.Widgets.Events
 namespace Gui.Widgets.Gestures
 {
     public enum ButtonVariant { Filled, Ghost }
-    public enum ButtonStatus { Small, Medium, Large }
+    public enum ButtonSize { Small, Medium, Large }
 
     public class Button(Widget child, ButtonVariant variant, Action<PointerEvent> onClicked, bool fullWidth = false,
-        ButtonStatus size = ButtonStatus.Medium, ButtonStyle? style = null) : Widget
+        ButtonSize size = ButtonSize.Medium, ButtonStyle? style = null) : Widget
     {
         public Widget Child { get; } = child;
         public ButtonVariant Variant { get; } = variant;
         public Action<PointerEvent> OnClicked { get; } = onClicked;
         public bool FullWidth { get; } = fullWidth;
-        public ButtonStatus Size { get; } = size;
+        public ButtonSize Size { get; } = size;
         public ButtonStyle? Style { get; } = style;
     }
 }

@@ -188,7 +188,7 @@ internal class CreativeTabsPanelState : State<CreativeTabsPanel>
             variant: isCurrent ? ButtonVariant.Filled : ButtonVariant.Ghost,
             onClicked: _ => Widget.OnTabSelected(tab.Index),
             fullWidth: true,
-            size: ButtonStatus.Medium,
+            size: ButtonSize.Medium,
             style: theme.ButtonStyle with
             {
                 Padding = EdgeInsets.Symmetric(horizontal: 9f, vertical: 8f),
